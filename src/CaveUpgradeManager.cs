@@ -90,3 +90,6 @@ public class CaveUpgradeManager : MonoBehaviour
         }
     }
 }
+
+// None = 0, zvířata 1..3 (losuje se Random.Range(1, 4))
+public enum UpgradeType { None, Hound, Lizard, Boar }

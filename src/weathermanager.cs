@@ -271,3 +271,8 @@ public class WeatherManager : MonoBehaviour
         }
     }
 }
+
+public enum WeatherType { Clear, Rain, Night }
+
+// Osa, kolem které se otáčí obloha
+public enum RotationAxis { X, Y, Z }
