@@ -158,7 +158,7 @@ public class RaceScene
         var shadow = audioGo.AddComponent<VehicleBlobShadow>();
         shadow.shadowVisual = Make("Blob Shadow", audioGo.transform.position, null, typeof(MeshRenderer)).transform;
         shadow.shadowVisual.GetComponent<MeshRenderer>().sharedMaterial = new Material("M_BlobShadow");
-        shadow.castPoint = audioGo.transform;
+        shadow.castPoint = Make("Cast Point", audioGo.transform.position + Vector3.down * 0.4f, audioGo.transform).transform;
         shadow.groundMask = groundMask;
 
         // Sud pro draka je prefab: asset, ne objekt běžící scény
