@@ -40,6 +40,7 @@ public class RaceScene
     {
         var go = new GameObject(name, components);
         go.transform.parent = parent;
+        go.transform.localRotation = Quaternion.identity;
         go.transform.position = position;
         return go;
     }
