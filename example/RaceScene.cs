@@ -68,7 +68,7 @@ public class RaceScene
 
     /// <summary>A point on the ring, angle in degrees clockwise from north (+Z).</summary>
     public static Vector3 OnRing(float angle, float radius = Radius, float height = 0.5f) =>
-        new Vector3(radius * MathF.Sin(angle * Mathf.Deg2Rad), height, radius * MathF.Cos(angle * Mathf.Deg2Rad));
+        new Vector3(radius * MathF.Sin(angle * MathF.PI / 180f), height, radius * MathF.Cos(angle * MathF.PI / 180f));
 
     public static RaceScene Build()
     {

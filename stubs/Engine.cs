@@ -72,7 +72,7 @@ namespace UnityEngine
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
-        public static int frameCount { get; private set; }
+        internal static int frameCount { get; private set; }
 
         internal static IEnumerable<GameObject> SceneObjects() => objects.Where(g => g.inScene && !g.destroyed);
 

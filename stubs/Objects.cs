@@ -112,7 +112,7 @@ namespace UnityEngine
         public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        public Component AddComponent(Type type)
+        Component AddComponent(Type type)
         {
             var c = (Component)Activator.CreateInstance(type);
             c.gameObject = this;

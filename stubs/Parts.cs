@@ -20,7 +20,7 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        public Color color = Color.white;
+        public Color color = new Color(1, 1, 1, 1);
 
         public Material(string name) { this.name = name; }
         public Material(Material source) : this(source.name)

@@ -18,10 +18,10 @@ namespace UnityEngine
         public static int NameToLayer(string layerName) => Array.IndexOf(layerNames, layerName);
     }
 
-    public class Collider : Component
+    public abstract class Collider : Component
     {
         public bool isTrigger;
-        internal virtual (Vector3 min, Vector3 max) Box() => (transform.position, transform.position);
+        internal abstract (Vector3 min, Vector3 max) Box();
     }
 
     /// <summary>An axis-aligned box in world space around the object's position.</summary>
@@ -42,13 +42,11 @@ namespace UnityEngine
         public Vector3 point;
         public Vector3 normal;
         public float distance;
-        public Collider collider;
     }
 
     public class Collision
     {
         public GameObject gameObject;
-        public Collider collider;
     }
 
     [Flags] public enum RigidbodyConstraints { FreezeRotationX = 16, FreezeRotationZ = 64 }
@@ -68,7 +66,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
+        static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         const float Touch = 0.01f;
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
@@ -105,7 +103,7 @@ namespace UnityEngine
                 }
                 if (miss || (found && near >= hitInfo.distance)) continue;
                 found = true;
-                hitInfo = new RaycastHit { point = origin + d * near, normal = normal, distance = near, collider = c };
+                hitInfo = new RaycastHit { point = origin + d * near, normal = normal, distance = near };
             }
             return found;
         }
@@ -161,7 +159,7 @@ namespace UnityEngine
         {
             foreach (var (self, other) in new[] { (a, b), (b, a) })
                 foreach (var mb in self.gameObject.components.OfType<MonoBehaviour>().ToList())
-                    EngineHost.Call(mb, message, message == "OnCollisionEnter" ? new Collision { gameObject = other.gameObject, collider = other } : other);
+                    EngineHost.Call(mb, message, message == "OnCollisionEnter" ? new Collision { gameObject = other.gameObject } : other);
         }
     }
 }

@@ -137,6 +137,23 @@ public class DrivingTests : SceneTest
         Assert.Equal(-1f, bot.vInput);
     }
 
+    [Fact]
+    public void GroundedBotLosesItsSidewaysSlipUnlessTheCheatIsOff()
+    {
+        StartRace();
+        EngineHost.Run(0.5f);
+        var bot = scene.bots[0];
+        bot.normal_grip = 0f;
+        Body(bot).linearVelocity = bot.transform.right * 10f;
+        EngineHost.Step();
+        Assert.Equal(0f, Vector3.Dot(Body(bot).linearVelocity, bot.transform.right), 2);
+
+        bot.GetComponent<BotBrain>().killLateralSlip = false;
+        Body(bot).linearVelocity = bot.transform.right * 10f;
+        EngineHost.Step();
+        Assert.True(Vector3.Dot(Body(bot).linearVelocity, bot.transform.right) > 9f);
+    }
+
     [Theory]
     [InlineData(0f, WeatherType.Clear, "", 1f)]
     [InlineData(-500f, WeatherType.Clear, "", 1.3f)]
@@ -174,6 +191,15 @@ public class DrivingTests : SceneTest
         var v = Body(scene.botDriver).linearVelocity;
         Assert.Equal(speed, new Vector3(v.x, 0, v.z).magnitude, 0);
         Assert.NotSame(scene.nodes[1], scene.botDriver.currentTargetNode);
+    }
+
+    [Fact]
+    public void SimpleBotFallsFasterWhenAirborne()
+    {
+        EngineHost.Step();
+        scene.botDriver.transform.position += Vector3.up * 20f;
+        EngineHost.Run(0.5f);
+        Assert.True(Body(scene.botDriver).linearVelocity.y < -(9.81f + 10f) * 0.45f);
     }
 
     [Fact]
