@@ -38,11 +38,12 @@ namespace UnityEngine
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object =>
             EngineHost.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
 
-        /// <summary>Copies a GameObject with its children and components into the running scene.</summary>
+        /// <summary>Copies a GameObject with its children and components into the running scene; references
+        /// inside the copied hierarchy point at the copies.</summary>
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             var map = new Dictionary<Object, Object>();
-            GameObject copy = Copy((original as GameObject) ?? ((Component)(Object)original).gameObject, null, map);
+            GameObject copy = Copy(original as GameObject, null, map);
             foreach (var c in copy.components)
                 foreach (var f in Fields(c.GetType()))
                     if (f.GetValue(c) is Object o && map.TryGetValue(o, out var mapped)) f.SetValue(c, mapped);
@@ -53,8 +54,7 @@ namespace UnityEngine
 
         static GameObject Copy(GameObject src, Transform parent, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name + "(Clone)", src.transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes)
-            { tag = src.tag, layer = src.layer };
+            var go = new GameObject(src.name + "(Clone)") { tag = src.tag, layer = src.layer };
             go.SetActive(src.activeSelf);
             go.transform.parent = parent;
             go.transform.localPosition = src.transform.localPosition;
