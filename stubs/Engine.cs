@@ -99,7 +99,7 @@ namespace UnityEngine
         public static void Step()
         {
             Input.NextFrame();
-            foreach (var mb in Behaviours().Where(b => !b.started && b.enabled).ToList())
+            foreach (var mb in Behaviours().Where(b => !b.started && b.enabled))
             {
                 mb.started = true;
                 Call(mb, "Start");
@@ -124,13 +124,13 @@ namespace UnityEngine
             frameCount++;
         }
 
-        static IEnumerable<MonoBehaviour> Behaviours() =>
-            SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().Where(b => !b.destroyed);
+        static IEnumerable<MonoBehaviour> Behaviours() => Object.FindObjectsByType<MonoBehaviour>(FindObjectsSortMode.None);
 
         static void Broadcast(string message)
         {
-            foreach (var mb in Behaviours().Where(b => b.started).ToList())
-                if (mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy) Call(mb, message);
+            // A behaviour switched off earlier in the pass is skipped.
+            foreach (var mb in Behaviours().Where(b => b.started))
+                if (mb.enabled && mb.gameObject.activeInHierarchy) Call(mb, message);
         }
 
         static void DestroyNow(Object o)

@@ -109,7 +109,7 @@ namespace UnityEngine
         public void SetActive(bool value) => active = value;
         public bool CompareTag(string tag) => this.tag == tag;
 
-        public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
+        public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         Component AddComponent(Type type)

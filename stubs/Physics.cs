@@ -72,8 +72,7 @@ namespace UnityEngine
 
         internal static void Reset() => touching.Clear();
 
-        static List<Collider> Colliders() =>
-            EngineHost.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Collider>().Where(c => !c.destroyed).ToList();
+        static Collider[] Colliders() => Object.FindObjectsByType<Collider>(FindObjectsSortMode.None);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) =>
             Raycast(origin, direction, out _, maxDistance, layerMask);
@@ -131,7 +130,7 @@ namespace UnityEngine
                 rb.pushed = Vector3.zero;
                 rb.linearVelocity = v / (1f + rb.linearDamping * dt);
                 rb.transform.position += rb.linearVelocity * dt;
-                foreach (var c in colliders.Where(c => c != own && !c.isTrigger && c.gameObject != rb.gameObject))
+                foreach (var c in colliders.Where(c => !c.isTrigger && c.gameObject != rb.gameObject))
                 {
                     var box = c.Box();
                     var mine = own.Box();
@@ -144,13 +143,13 @@ namespace UnityEngine
 
             var now = new HashSet<(Collider, Collider)>();
             foreach (var a in bodies.Select(b => b.GetComponent<Collider>()))
-                foreach (var b in colliders.Where(b => b != a && b.gameObject != a.gameObject))
+                foreach (var b in colliders.Where(b => b.gameObject != a.gameObject))
                     if (Overlap(a.Box(), b.Box(), a.isTrigger || b.isTrigger ? 0f : Touch))
                         now.Add(a.GetHashCode() < b.GetHashCode() ? (a, b) : (b, a));
 
-            foreach (var (a, b) in now.Where(p => !touching.Contains(p)).ToList())
+            foreach (var (a, b) in now.Where(p => !touching.Contains(p)))
                 Contact(a, b, a.isTrigger || b.isTrigger ? "OnTriggerEnter" : "OnCollisionEnter");
-            foreach (var (a, b) in touching.Where(p => !now.Contains(p) && !p.Item1.destroyed && !p.Item2.destroyed).ToList())
+            foreach (var (a, b) in touching.Where(p => !now.Contains(p) && !p.Item1.destroyed && !p.Item2.destroyed))
                 if (a.isTrigger || b.isTrigger) Contact(a, b, "OnTriggerExit");
             touching = now;
         }
