@@ -68,18 +68,18 @@ public class WeatherTests : SceneTest
         EngineHost.Step();
         weather.ChangeWeather(WeatherType.Rain);
         EngineHost.Run(5f);
-        Assert.Equal((0.33f, 0.2f), (scene.player.normal_grip, scene.player.drift_grip), new Near());
-        Assert.All(scene.bots, b => Assert.Equal((1f, 0.5f), (b.normal_grip, b.drift_grip), new Near()));
+        AssertGrip(0.33f, 0.2f, scene.player);
+        Assert.All(scene.bots, b => AssertGrip(1f, 0.5f, b));
 
         scene.player.GetComponent<WeatherPhysicsHandler>().ignoreRainEffects = true;
         EngineHost.Run(5f);
-        Assert.Equal((1f, 0.5f), (scene.player.normal_grip, scene.player.drift_grip), new Near());
+        AssertGrip(1f, 0.5f, scene.player);
     }
 
-    class Near : IEqualityComparer<(float, float)>
+    static void AssertGrip(float normal, float drift, Player p)
     {
-        public bool Equals((float, float) a, (float, float) b) => Mathf.Abs(a.Item1 - b.Item1) < 0.01f && Mathf.Abs(a.Item2 - b.Item2) < 0.01f;
-        public int GetHashCode((float, float) a) => 0;
+        Assert.Equal(normal, p.normal_grip, 2);
+        Assert.Equal(drift, p.drift_grip, 2);
     }
 
     [Fact]
