@@ -67,12 +67,15 @@ public class UpgradeManager : MonoBehaviour
         {
             case UpgradeType.Chrt:
                 currentUpgradeScript = gameObject.AddComponent<Upgrade_Chrt>();
+                ((Upgrade_Chrt)currentUpgradeScript).isUpgradeActive = true;
                 break;
             case UpgradeType.Jesterka:
                 currentUpgradeScript = gameObject.AddComponent<Upgrade_Jesterka>();
+                ((Upgrade_Jesterka)currentUpgradeScript).isUpgradeActive = true;
                 break;
             case UpgradeType.Kanec:
                 currentUpgradeScript = gameObject.AddComponent<Upgrade_Kanec>();
+                ((Upgrade_Kanec)currentUpgradeScript).isUpgradeActive = true;
                 break;
             case UpgradeType.Ptak:
                 currentUpgradeScript = gameObject.AddComponent<Upgrade_Ptak>();

@@ -217,6 +217,8 @@ public class UpgradePickupTests : SceneTest
         Assert.Equal("Chrt", manager.uiUpgradeText.text);
         Assert.Equal(UpgradeManager.UpgradeType.Nic, manager.pendingUpgrade);
         Assert.Equal(player.current_max_speed, player.current_speed);
+        EngineHost.Run(3f);
+        Assert.True(player.turn_speed < 100f);
 
         manager.SetPendingUpgrade(UpgradeManager.UpgradeType.Ptak);
         Carry(player, scene.zone2D.transform.position);
