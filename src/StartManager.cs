@@ -195,7 +195,7 @@ public class StartManager : MonoBehaviour
         }
 
         // Řazení podle nejvyšších skóre
-        racers = racers.OrderByDescending(r => r.raceScore).ToList();
+        racers = racers.Where(r => r != null).OrderByDescending(r => r.raceScore).ToList();
 
         // IndexOf returns -1 when playerScript is null, which shows as position 0.
         int myPos = racers.IndexOf(playerScript) + 1;
@@ -327,8 +327,8 @@ public class StartManager : MonoBehaviour
             string tableText = "";
             List<Player> leaderboard = new List<Player> { playerScript };
             leaderboard.AddRange(botScripts);
-            // A null entry in botScripts throws here.
-            leaderboard = leaderboard.OrderByDescending(r => r.raceScore).ToList();
+            // Null entries in botScripts are left out.
+            leaderboard = leaderboard.Where(r => r != null).OrderByDescending(r => r.raceScore).ToList();
 
             for(int i = 0; i < leaderboard.Count; i++)
             {

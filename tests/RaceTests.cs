@@ -113,6 +113,11 @@ public class RaceTests : SceneTest
         scene.bots[1].finalRaceTime = "01:00.00";
         sm.UpdateResultsUI();
         Assert.Equal("1. Bot 2 <pos=70%>01:00.00\n\n2. Bot 1 <pos=70%>01:02.30\n\n3. Hráč <pos=70%>\n\n", sm.resultsListText.text);
+
+        // Prázdný slot bota se do tabulky nepíše
+        sm.botScripts[0] = null;
+        sm.UpdateResultsUI();
+        Assert.Equal("1. Bot 2 <pos=70%>01:00.00\n\n2. Hráč <pos=70%>\n\n", sm.resultsListText.text);
     }
 
     [Fact]
@@ -132,6 +137,11 @@ public class RaceTests : SceneTest
         scene.bots[1].currentLap = 2;
         EngineHost.Step();
         Assert.Equal("3rd", sm.positionText.text);
+
+        // Prázdný slot bota se přeskočí
+        sm.botScripts[1] = null;
+        EngineHost.Step();
+        Assert.Equal("2nd", sm.positionText.text);
     }
 
     [Fact]
