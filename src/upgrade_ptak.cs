@@ -37,7 +37,7 @@ public class Upgrade_Ptak : MonoBehaviour
             float verticalSpeed = v.y;
             
             // Ve vzduchu jde vždy rovně podle auta
-            Vector3 targetVelocity = transform.forward * v.magnitude;
+            Vector3 targetVelocity = transform.forward * new Vector3(v.x, 0f, v.z).magnitude;
             targetVelocity.y = verticalSpeed;
             
             // Steers the horizontal velocity toward the car's facing while keeping vertical speed;

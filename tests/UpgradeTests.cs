@@ -168,6 +168,12 @@ public class UpgradePickupTests : SceneTest
         EngineHost.Run(1f);
         Assert.True(Vector3.Dot(body.linearVelocity, player.transform.forward) > Vector3.Dot(body.linearVelocity, player.transform.right));
 
+        // Pád sám o sobě dopředu nezrychlí
+        player.transform.position += Vector3.up * 20f;
+        body.linearVelocity = Vector3.down * 40f;
+        EngineHost.Run(0.2f);
+        Assert.True(new Vector3(body.linearVelocity.x, 0f, body.linearVelocity.z).magnitude < 1f);
+
         Object.Destroy(bird);
         EngineHost.Step();
         Assert.Equal((40f, 40f, 1f), (player.desiredMaxSpeed, player.current_max_speed, player.airGravityMultiplier));
