@@ -60,7 +60,7 @@ public class ArcadeCarController : MonoBehaviour
         if (currentSpeed > 0.5f)
         {
             // When moving backwards steering is inverted, as in a real car.
-            float directionMultiplier = moveInput >= 0 ? 1 : -1;
+            float directionMultiplier = Vector3.Dot(carVisual.forward, sphereRB.linearVelocity) >= 0 ? 1 : -1;
             float speedFactor = Mathf.Clamp01(currentSpeed / 5f);
             
             carVisual.Rotate(Vector3.up, turnInput * turnSpeed * speedFactor * directionMultiplier * Time.deltaTime, Space.World);

@@ -109,6 +109,12 @@ public class DrivingTests : SceneTest
         Assert.InRange(car.carBody.localEulerAngles.z, 300f, 359f);
         Assert.NotEqual(0f, car.rollingMeshes[0].localEulerAngles.x);
 
+        // Brzdění couváním za jízdy vpřed zatáčí stále na stranu volantu
+        float yaw = car.carVisual.eulerAngles.y;
+        Hold(KeyCode.DownArrow, KeyCode.RightArrow);
+        EngineHost.Run(0.2f);
+        Assert.True(car.carVisual.eulerAngles.y > yaw);
+
         // Ve vzduchu padá rychleji než volným pádem
         Hold();
         car.sphereRB.transform.position += Vector3.up * 30f;
