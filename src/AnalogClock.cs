@@ -76,9 +76,8 @@ public class AnalogClock : MonoBehaviour
     {
         int minutes = Mathf.FloorToInt(localTime / 60f);
         int seconds = Mathf.FloorToInt(localTime % 60f);
-        // This is hundredths, not milliseconds: 75.456 s gives "01:15.45".
-        int milliseconds = Mathf.FloorToInt((localTime * 100f) % 100f);
+        int hundredths = Mathf.FloorToInt((localTime * 100f) % 100f);
         
-        return string.Format("{0:00}:{1:00}.{2:00}", minutes, seconds, milliseconds);
+        return string.Format("{0:00}:{1:00}.{2:00}", minutes, seconds, hundredths);
     }
 }
