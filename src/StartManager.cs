@@ -332,10 +332,8 @@ public class StartManager : MonoBehaviour
 
             for(int i = 0; i < leaderboard.Count; i++)
             {
-                string nName = leaderboard[i].playerName;
-                string rTime = leaderboard[i].finalRaceTime;
                 // <pos=70%> is a TextMeshPro tag that aligns the time column.
-                tableText += $"{i+1}. {nName} <pos=70%>{rTime}\n\n";
+                tableText += $"{i+1}. {leaderboard[i].playerName} <pos=70%>{leaderboard[i].finalRaceTime}\n\n";
             }
             resultsListText.text = tableText;
         }
